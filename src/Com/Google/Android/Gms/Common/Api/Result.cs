@@ -1,0 +1,10 @@
+namespace Com.Google.Android.Gms.Common.Api
+{
+	/// <summary>
+	/// Every result exposes its Status through getStatus.
+	/// </summary>
+	public interface Result {
+		// 1 overloads
+		Status getStatus ();
+	}
+}

@@ -1,0 +1,12 @@
+namespace GooglePlayGames.BasicApi.Nearby
+{
+	public interface IDiscoveryListener
+	{
+		void OnEndpointFound(EndpointDetails discoveredEndpoint);
+
+		/// <summary>
+		/// A lost endpoint is reported by its id only, not by full details.
+		/// </summary>
+		void OnEndpointLost(string lostEndpointId);
+	}
+}

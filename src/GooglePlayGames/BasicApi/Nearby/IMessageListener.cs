@@ -1,0 +1,12 @@
+namespace GooglePlayGames.BasicApi.Nearby
+{
+	public interface IMessageListener
+	{
+		/// <summary>
+		/// The flag tells the handler whether data arrived as a reliable message.
+		/// </summary>
+		void OnMessageReceived(string remoteEndpointId, byte[] data, bool isReliableMessage);
+
+		void OnRemoteEndpointDisconnected(string remoteEndpointId);
+	}
+}

@@ -57,7 +57,7 @@ public class Gameplay : MonoBehaviour {
 	/// </summary>
 	public static Sprite GetPlayerSprite(int n, PoseType pose){
 		if (instance != null) {
-			if(pose == PoseType.Fell){
+			if(pose == PoseType.Flop){
 				return instance.flatPlats[n];
 			}else if(pose == PoseType.Jump){
 				return instance.jumpPlats[n];

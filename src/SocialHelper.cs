@@ -263,7 +263,7 @@ public class SocialHelper {
     }
 
     /// <summary>
-    /// A missing name stores the value as-is in every mode. Cumulative adds to the stored total,
+    /// A missing name stores the value as-is in every mode. Increment adds to the stored total,
     /// and Highest or Lowest keep the better value.
     /// </summary>
     public static void TrackAchievementData(string name, int value, AchievementMode mode)
@@ -274,7 +274,7 @@ public class SocialHelper {
                 data[name] = value;
             } else {
                 int current = (int)data[name];
-                if (mode == AchievementMode.Cumulative) {
+                if (mode == AchievementMode.Increment) {
                     data[name] = current + value;
                 } else if (mode == AchievementMode.Highest) {
                     if (value > current) {

@@ -127,7 +127,7 @@ public class UI : MonoBehaviour {
     /// The tint is white with alpha 0, while the second SetColor argument is 255. Sprite elements
     /// here use alpha 255 instead.
     /// </summary>
-    public static UIElement CreateText(string text, float x, float y, float depth)
+    public static UIElement CreateText(string text, float x = 0f, float y = 0f, float depth = 0f)
     {
 
         var element = (GameObject.Instantiate(instance.textElementPrefab, Vector3.zero, Quaternion.identity)) as GameObject;

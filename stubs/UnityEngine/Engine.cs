@@ -45,9 +45,6 @@ namespace UnityEngine
 			Time.deltaTime = 1f / 60f;
 			Time.time += Time.deltaTime;
 			Time.frameCount++;
-			var answers = later.Where(a => a.Key < Time.time).ToList();
-			later.RemoveAll(answers.Contains);
-			answers.ForEach(a => a.Value());
 			MouseEvents();
 			foreach (var b in Live<MonoBehaviour>().Where(b => !b.started && b.enabled)) {
 				if (b.destroyed) continue;
@@ -55,6 +52,9 @@ namespace UnityEngine
 				b.Call("Start");
 			}
 			Each("Update");
+			var answers = later.Where(a => a.Key < Time.time).ToList();
+			later.RemoveAll(answers.Contains);
+			answers.ForEach(a => a.Value());
 			foreach (var c in coroutines.ToList()) {
 				if (Time.time + 1e-4f >= c.resumeAt) Step(c);
 			}

@@ -91,9 +91,10 @@ public class Identity {
 	}
 
 	public string GetEncodedGUID(){
-		// Packs the 16 GUID bytes as eight UTF-16 characters so they can be stored as a string;
-		// Load reverses this with the same encoding.
-		return Encoding.Unicode.GetString (guid.ToByteArray ());
+		// Packs the 16 GUID bytes as sixteen Latin-1 characters so they can be stored as a string
+		// (UTF-16 pairs could be lone surrogates, which a UTF-8 string does not keep); Load reverses
+		// this with the same encoding.
+		return Encoding.Latin1.GetString (guid.ToByteArray ());
 	}
 
 	public int GetPoints(){
@@ -255,7 +256,7 @@ public class Identity {
 				// "0" stands for no stored id and yields a new GUID.
 				string encodedGuid =(string)TryLoad<string> (identityMsg, "u", "0");
 				if (!encodedGuid.Equals ("0")) {
-					guid = new Guid (Encoding.Unicode.GetBytes (encodedGuid));
+					guid = new Guid (Encoding.Latin1.GetBytes (encodedGuid));
 				}else{
 					guid = Guid.NewGuid();
 				}

@@ -30,7 +30,7 @@ public static class Host
 	static Mesh NineSliceGrid()
 	{
 		float[] steps = { -.5f, -1f / 6, 1f / 6, .5f };
-		var corners = new[] { new Vector3(-.5f, -.5f, 0), new Vector3(.5f, .5f, 0), new Vector3(.5f, -.5f, 0), new Vector3(-.5f, .5f, 0) };
+		var corners = Quad().vertices;
 		var inner = steps.SelectMany(y => steps.Select(x => new Vector3(x, y, 0))).Where(p => Math.Abs(p.x) < .5f || Math.Abs(p.y) < .5f);
 		var vertices = corners.Concat(inner).ToArray();
 		return new Mesh { vertices = vertices, uv = vertices.Select(v => new Vector2(v.x + .5f, v.y + .5f)).ToArray() };
@@ -43,12 +43,12 @@ public static class Host
 		return go;
 	}
 
-	static GameObject ImagePrefab(string name, Mesh mesh, bool collider = true)
+	static GameObject ImagePrefab(string name, Mesh mesh)
 	{
 		var go = Make(name, UILayer);
 		go.AddComponent<MeshFilter>().sharedMesh = mesh;
 		go.AddComponent<MeshRenderer>();
-		if (collider) go.AddComponent<MeshCollider>().sharedMesh = mesh;
+		go.AddComponent<MeshCollider>().sharedMesh = mesh;
 		return go;
 	}
 

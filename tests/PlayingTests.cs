@@ -82,7 +82,7 @@ public class PlayingTests
 	[Fact]
 	public void DecliningEndsTheRoundWithBestScoreAndItsAchievements()
 	{
-		string output = Run(NewDataFolder(), "tap 20 150", "rope", "wait 1", "rope", "wait 1", "tap 109 223", "wait 1", "screen");
+		string output = Run(NewDataFolder(), Commands(RoundOfOne, "screen"));
 		string screen = LastScreen(output);
 		Assert.Contains("\"Best Score: 1\"", screen);
 		Assert.Contains("\"Replay\" at (160, 317)", screen);
@@ -110,7 +110,7 @@ public class PlayingTests
 	[Fact]
 	public void ShareScoreSharesTheScoreAndEarnsTheShareAchievement()
 	{
-		string output = Run(NewDataFolder(), "tap 20 150", "rope", "wait 1", "rope", "wait 1", "tap 109 223", "wait 1", "tap 160 264", "wait 1");
+		string output = Run(NewDataFolder(), Commands(RoundOfOne, "tap 160 264", "wait 1"));
 		Assert.Contains("[screenshot] screenshot.png", output);
 		Assert.Contains("[analytics] ShareScore 1", output);
 		Assert.Contains("So Sweaty! I just jumped rope 1 times!", output);

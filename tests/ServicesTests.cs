@@ -7,8 +7,6 @@ using static HostProcess;
 /// <summary>Jobs 9 to 13 and the Play Games rules of job 17, through the host as a person would.</summary>
 public class ServicesTests
 {
-	static readonly string[] RoundOfOne = { "tap 20 150", "rope", "wait 1", "rope", "wait 1", "tap 109 223", "wait 1" };
-
 	[Fact]
 	public void LeaderboardButtonShowsTheReportedBestScore()
 	{

@@ -41,6 +41,9 @@ static class HostProcess
 
 	public static string LastScreen(string output) { return Screens(output).Last(); }
 
+	/// <summary>The commands of a round that ends at score 1: start, score, land, hit, decline.</summary>
+	public static readonly string[] RoundOfOne = { "tap 20 150", "rope", "wait 1", "rope", "wait 1", "tap 109 223", "wait 1" };
+
 	/// <summary>The commands of a round that ends at score 0: start, land, hit, decline.</summary>
 	public static readonly string[] LostRound = { "tap 20 150", "wait 1", "rope", "wait 1", "tap 109 223", "wait 1" };
 

@@ -15,7 +15,6 @@ namespace UnityEngine
 		public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } set { verts = (Vector3[])value.Clone(); } }
 		public Vector2[] uv { get { return (Vector2[])uvs.Clone(); } set { uvs = (Vector2[])value.Clone(); } }
 		public Color32[] colors32 { get { return (Color32[])colours.Clone(); } set { colours = (Color32[])value.Clone(); } }
-		public int[] triangles = new int[0];
 		internal Mesh Copy() { var copy = (Mesh)ShallowCopy(); copy.destroyed = false; return copy; }
 	}
 
@@ -42,7 +41,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Texture mainTexture;
-		public Color color = Color.white;
 	}
 
 	public class Renderer : Component
@@ -155,11 +153,9 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		public AudioClip clip;
 		public bool mute;
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = true; Console.WriteLine("[audio] " + name + " plays"); }
-		public void Stop() { isPlaying = false; }
 		public void PlayOneShot(AudioClip sound) { if (!mute && sound != null) Console.WriteLine("[audio] " + sound.name); }
 	}
 }

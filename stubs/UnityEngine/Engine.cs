@@ -44,7 +44,6 @@ namespace UnityEngine
 		{
 			Time.deltaTime = 1f / 60f;
 			Time.time += Time.deltaTime;
-			Time.frameCount++;
 			MouseEvents();
 			foreach (var b in Live<MonoBehaviour>().Where(b => !b.started && b.enabled)) {
 				if (b.destroyed) continue;
@@ -204,7 +203,6 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get; internal set; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
-		public static bool GetMouseButton(int button) { return button == 0 && held; }
 	}
 
 	public static class Screen
@@ -217,6 +215,5 @@ namespace UnityEngine
 	{
 		public static float deltaTime { get; internal set; }
 		public static float time { get; internal set; }
-		public static int frameCount { get; internal set; }
 	}
 }

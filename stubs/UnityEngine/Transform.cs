@@ -21,7 +21,6 @@ namespace UnityEngine
 			set { local = parent == null ? value : Divide(value - parent.position, parent.lossyScale); }
 		}
 		public Transform root { get { return parent == null ? this : parent.root; } }
-		public int childCount { get { return children.Count; } }
 
 		/// <summary>Setting the parent keeps the world position and scale.</summary>
 		public Transform parent
@@ -49,7 +48,6 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 1f;
 		public float depth;
 		public int cullingMask = -1;

@@ -26,7 +26,6 @@ namespace UnityEngine
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
 		public static Vector3 operator *(Vector3 a, float s) { return new Vector3(a.x * s, a.y * s, a.z * s); }
-		public static Vector3 operator *(float s, Vector3 a) { return a * s; }
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 		public override string ToString() { return "(" + x + ", " + y + ", " + z + ")"; }
 	}
@@ -92,6 +91,5 @@ namespace UnityEngine
 	{
 		static readonly System.Random source = new System.Random();
 		public static float Range(float min, float max) { return min + (float)source.NextDouble() * (max - min); }
-		public static int Range(int min, int max) { return source.Next(min, max); }
 	}
 }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The pet. A press that no UI element takes makes it jump by its own arc; the rope reaching it on
+/// The pet. A press that no UI element or dimmer takes makes it jump by its own arc; the rope reaching it on
 /// the ground during a round makes it fall and ends the round.
 /// </summary>
 public class Player : MonoBehaviour {
@@ -24,7 +24,7 @@ public class Player : MonoBehaviour {
 
 	void Update () {
 		if (Input.GetMouseButtonDown(0) && !jumping && Game.canStart && !Game.isRoundPaused
-			&& !UI.touchCaptured && !UI.ContainsElementAtPoint(Input.mousePosition)) {
+			&& !UI.touchCaptured && !UI.ContainsElementAtPoint(Input.mousePosition) && !OnDimmer(Input.mousePosition)) {
 			jumping = true;
 			velocity = jumpSpeed;
 			ShowPose(PoseType.Jump);
@@ -48,6 +48,14 @@ public class Player : MonoBehaviour {
 			ShowPose(PoseType.Flop);
 			Game.EndRound();
 		}
+	}
+
+	// A dimmer has a collider but no UIElement: it blocks presses on what lies behind it.
+	static bool OnDimmer (Vector2 point) {
+		Camera camera = UI.GetUICamera();
+		RaycastHit hit;
+		return Physics.Raycast(camera.ScreenPointToRay(point), out hit, 100, camera.cullingMask)
+			&& hit.collider.GetComponent<UIElement>() == null;
 	}
 
 	void ShowPose (PoseType pose) {

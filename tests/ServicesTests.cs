@@ -36,12 +36,14 @@ public class ServicesTests
 	public void NoAdsPopupWorksButTheUnpaidStoreGrantsNothing()
 	{
 		string data = NewDataFolder();
-		string output = Run(data, "tap 256 48", "wait 1", "screen", "tap 160 297", "wait 0.5", "screen", "wait 1", "screen",
+		string output = Run(data, "tap 256 48", "wait 1", "tap 20 420", "wait 0.2", "screen", "tap 160 297", "wait 0.5", "screen", "wait 1", "screen",
 			"tap 256 48", "wait 1", "tap 160 231", "wait 1.5", "tap 256 48", "wait 1", "tap 160 142", "wait 1", "screen");
 		string[] screens = Screens(output);
 		foreach (string text in new[] { "dimmer at (160, 240)", "\"Remove Ads\" at (160, 297)", "\"Restore Purchases\" at (160, 231)", "\"Close\" at (160, 142)" }) {
 			Assert.Contains(text, screens[0]);
 		}
+		Assert.Contains("rope idle", screens[0]);
+		Assert.DoesNotContain("whistle", output);
 		Assert.Contains("\"Working...\" at (160, 264)", screens[1]);
 		Assert.DoesNotContain("Working...", screens[2]);
 		Assert.Contains("[store] purchase of no.ads.jumprope failed", output);

@@ -256,7 +256,8 @@ public class Identity {
 				// "0" stands for no stored id and yields a new GUID.
 				string encodedGuid =(string)TryLoad<string> (identityMsg, "u", "0");
 				if (!encodedGuid.Equals ("0")) {
-					guid = new Guid (Encoding.Latin1.GetBytes (encodedGuid));
+					// Eight characters are the older UTF-16 form, which still loads.
+					guid = new Guid (encodedGuid.Length == 8 ? Encoding.Unicode.GetBytes (encodedGuid) : Encoding.Latin1.GetBytes (encodedGuid));
 				}else{
 					guid = Guid.NewGuid();
 				}

@@ -28,7 +28,7 @@ public class SocialHelper {
     /// </summary>
     private Map highscoreData;
 
-    private string googleID;
+    private string googleID = "0";
 
     private Dictionary<string, string> gpgsLeaderboardIdLookup;
 
@@ -161,9 +161,9 @@ public class SocialHelper {
         Social.localUser.Authenticate((bool success) => {
             authenticated = PlayGamesPlatform.Instance.IsAuthenticated();
             if (authenticated) {
+                SyncAchievements(AchievementEarner.GetAchievements());
                 ReportScores();
                 ReportPendingAchievements();
-                SyncAchievements(AchievementEarner.GetAchievements());
                 instance.googleID = PlayGamesPlatform.Instance.GetUserId();
                 if (onComplete != null) {
                     onComplete(success);
@@ -318,7 +318,8 @@ public class SocialHelper {
                 }
 
                 local.earned = remote.IsUnlocked;
-                instance.achievements[local.achievementName] = remote.IsUnlocked ? 2 : 0;
+                // An earn not yet confirmed (1) stays pending, so ReportPendingAchievements resends it.
+                instance.achievements[local.achievementName] = remote.IsUnlocked ? 2 : instance.achievements.Get<int>(local.achievementName, 0) == 1 ? 1 : 0;
 
                 if (!remote.IsUnlocked) {
                     if (remote.IsIncremental) {

@@ -824,6 +824,9 @@ public class UIElement : MonoBehaviour {
 			yield return null;
 		}
 		
+		// A move cut short by a newer TransitionTo leaves the depth and the callback to that one.
+		if (currentTransitionTo != thisTransition) yield break;
+		
 		if (targetDepth != -99999) {
 			SetDepth(targetDepth);
 		}
@@ -1006,6 +1009,7 @@ public class UIElement : MonoBehaviour {
 	
 	void StartScrolling() {
 		scrollStart = Input.mousePosition.y;
+		lastMouseYPosition = scrollStart;
 		startScrollPosition = scrollPosition;
 		scrollTarget = scrollPosition;
 	}
@@ -1019,6 +1023,8 @@ public class UIElement : MonoBehaviour {
 			float dir = lastPixelScrollOffset < 0 ? -1 : 1;
 			scrollTarget = scrollPosition + 60 * dir;
 		}
+		// The fling is used once, so a later release with no drag does not repeat it.
+		lastPixelScrollOffset = 0;
 		
 		// The target is held in screen pixels, so it is turned into a world height before
 		// comparing with scrollTop and scrollBottom, then turned back if it has to be clamped.

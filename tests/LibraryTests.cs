@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using CutiePetsJumpRope;
 using GooglePlayGames;
 using UnityEngine;
@@ -99,6 +100,14 @@ public class LibraryTests
 		Assert.Equal(2f, sprite.scale);
 		Assert.Equal(400f, nineSlice.nineSliceTexelWidth);
 		Assert.Equal(250f, nineSlice.nineSliceTexelHeight);
+
+		// A move cut short by a newer one neither sets its depth nor calls back.
+		sprite.TransitionTo(0.3f, new Vector2(0.5f, 0.5f), 9f, null, s => done.Add("cut short"));
+		Frames(0.1f);
+		sprite.TransitionTo(0.1f, new Vector2(0.3f, 0.3f));
+		Frames(0.4f);
+		Assert.DoesNotContain("cut short", done);
+		Assert.NotEqual(9f, sprite.GetDepth());
 		Assert.Contains("Size To only works for 9 slices", Scene.Capture(() => sprite.SizeTo(0.3f, Vector2.Lerp(default, default, 0))));
 		Gone(sprite.gameObject, nineSlice.gameObject);
 	}
@@ -154,6 +163,16 @@ public class LibraryTests
 		Assert.Equal(before + 30 * 2f / 480, content.position.y, 3);
 		Engine.Release();
 		Frames(1);
+
+		// Later taps with no drag, off the list and on it, leave it where it is.
+		float settled = content.position.y;
+		foreach (float y in new[] { 20f, 200f }) {
+			Engine.Press(160, y);
+			Frames(0.05f);
+			Engine.Release();
+			Frames(1);
+		}
+		Assert.Equal(settled, content.position.y, 3);
 		Gone(frame.gameObject, view.gameObject);
 	}
 
@@ -234,6 +253,11 @@ public class LibraryTests
 		Game.persistentDataPath = HostProcess.NewDataFolder();
 		try {
 			var identity = new Identity();
+			// The id must survive a reload even when its bytes are no valid UTF-16.
+			while (Encoding.Unicode.GetBytes(Encoding.Unicode.GetString(identity.GetGUIDBytes())).SequenceEqual(identity.GetGUIDBytes())) {
+				File.Delete(Path.Combine(Game.persistentDataPath, "identity.hex"));
+				identity = new Identity();
+			}
 			Assert.True(identity.isNew);
 			Assert.Equal((500, 10, 1, 4), (identity.GetPoints(), identity.GetGems(), identity.GetLevel(), identity.GetProgressToNextLevel()));
 			identity.LevelUp();
@@ -258,6 +282,10 @@ public class LibraryTests
 			Assert.True(again.GetHasRated() && again.GetShouldAlwaysNotify() && again.GetDidRequestNotificationPermission());
 			Assert.False(again.GetMusicSetting());
 			Assert.True(again.GetSFXSetting());
+
+			var older = new System.Guid("01234567-89ab-4def-8123-456789abcdef");
+			CyteFenFile.Save(Path.Combine(Game.persistentDataPath, "identity.hex"), new List<Dictionary<string, object>> { new() { { "u", Encoding.Unicode.GetString(older.ToByteArray()) } } });
+			Assert.Equal(older.ToString(), new Identity().GetGUID());
 		} finally {
 			Game.persistentDataPath = scenePath;
 		}
@@ -316,6 +344,23 @@ public class LibraryTests
 		Assert.True(list[2].earned);
 		Assert.Equal(20, SocialHelper.GetAchievementData("test-unlocked-data"));
 		Assert.False(list[3].earned);
+	}
+
+	[Fact]
+	public void AFreshProfileKeepsItsProgressAtTheFirstSignIn()
+	{
+		string scenePath = Game.persistentDataPath;
+		SocialHelper scene = SocialHelper.instance;
+		Game.persistentDataPath = HostProcess.NewDataFolder();
+		try {
+			SocialHelper.instance = new SocialHelper();
+			SocialHelper.SetAchievementData("test-offline", 4);
+			SocialHelper.SyncAchievements(new List<CutieAchievement>());
+			Assert.Equal(4, SocialHelper.GetAchievementData("test-offline"));
+		} finally {
+			SocialHelper.instance = scene;
+			Game.persistentDataPath = scenePath;
+		}
 	}
 
 	[Fact]

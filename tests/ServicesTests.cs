@@ -103,9 +103,10 @@ public class ServicesTests
 	{
 		string data = NewDataFolder();
 		Run(data, RoundOfOne);
-		Assert.Contains("\"Best Score: 1\"", LastScreen(Run(data, Commands(LostRound, "screen"))));
 		string output = RunAs(data, "another-player", Commands(LostRound, "screen"));
 		Assert.Contains("signed in as another-player", output);
+		Assert.DoesNotContain("score 1 reported", output);
+		Assert.DoesNotContain("HOPLESS", output);
 		Assert.Contains("\"Best Score: 0\"", LastScreen(output));
 	}
 

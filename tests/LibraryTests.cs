@@ -8,8 +8,7 @@ using GooglePlayGames;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 14 to 19, the calls made for other code, and the paid store of job 11, in the one
-/// in-process scene.</summary>
+/// <summary>The calls made for other code, and the paid store, in the one in-process scene.</summary>
 public class LibraryTests
 {
 	public LibraryTests() { Scene.Ensure(); }

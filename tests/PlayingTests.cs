@@ -3,7 +3,8 @@ using System.Text.RegularExpressions;
 using Xunit;
 using static HostProcess;
 
-/// <summary>Jobs 1 to 8, played through the host as a person would.</summary>
+/// <summary>A round played through the host as a person would: launch, jump, score, fall,
+/// continue, round end, replay and share.</summary>
 public class PlayingTests
 {
 	static float Number(string screen, string pattern) { return float.Parse(Regex.Match(screen, pattern).Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture); }

@@ -4,7 +4,8 @@ using System.Linq;
 using Xunit;
 using static HostProcess;
 
-/// <summary>Jobs 9 to 13 and the Play Games rules of job 17, through the host as a person would.</summary>
+/// <summary>The menu's services, restarts and the Play Games rules, through the host as a person
+/// would.</summary>
 public class ServicesTests
 {
 	[Fact]

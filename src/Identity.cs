@@ -254,7 +254,7 @@ public class Identity {
 				Dictionary<string, object> identityMsg = messageList [0];
 				
 				// "0" stands for no stored id and yields a new GUID.
-				string encodedGuid =(string)TryLoad<string> (identityMsg, "u", "0");
+				string encodedGuid =TryLoad<string> (identityMsg, "u", "0");
 				if (!encodedGuid.Equals ("0")) {
 					// Eight characters are the older UTF-16 form, which still loads.
 					guid = new Guid (encodedGuid.Length == 8 ? Encoding.Unicode.GetBytes (encodedGuid) : Encoding.Latin1.GetBytes (encodedGuid));
@@ -262,19 +262,19 @@ public class Identity {
 					guid = Guid.NewGuid();
 				}
 
-				points = (int)TryLoad<int> (identityMsg, "c", 500);
-				gems = (int)TryLoad<int> (identityMsg, "g", 10);
-				level = (int)TryLoad<int> (identityMsg, "l", 1);
-				progress = (int)TryLoad<int> (identityMsg, "p", 0);
-				gems = (int)TryLoad<int> (identityMsg, "g", 10);
-				name = (string)TryLoad<string> (identityMsg, "n", string.Empty);
-				languageCode = (string)TryLoad<string> (identityMsg, "a", string.Empty);
-				playMusic = (bool)TryLoad<bool> (identityMsg, "m", true);
-				playSFX = (bool)TryLoad<bool> (identityMsg, "e", true);
-				hasRated = (bool)TryLoad<bool> (identityMsg, "r", false);
-				didBuyNoAds = (bool)TryLoad<bool> (identityMsg, "b", false);
-				alwaysNotify = (bool)TryLoad<bool> (identityMsg, "w", false);
-				didRequestNotificationPermission = (bool)TryLoad<bool> (identityMsg, "d", false);
+				points = TryLoad<int> (identityMsg, "c", 500);
+				gems = TryLoad<int> (identityMsg, "g", 10);
+				level = TryLoad<int> (identityMsg, "l", 1);
+				progress = TryLoad<int> (identityMsg, "p", 0);
+				gems = TryLoad<int> (identityMsg, "g", 10);
+				name = TryLoad<string> (identityMsg, "n", string.Empty);
+				languageCode = TryLoad<string> (identityMsg, "a", string.Empty);
+				playMusic = TryLoad<bool> (identityMsg, "m", true);
+				playSFX = TryLoad<bool> (identityMsg, "e", true);
+				hasRated = TryLoad<bool> (identityMsg, "r", false);
+				didBuyNoAds = TryLoad<bool> (identityMsg, "b", false);
+				alwaysNotify = TryLoad<bool> (identityMsg, "w", false);
+				didRequestNotificationPermission = TryLoad<bool> (identityMsg, "d", false);
 			}catch (Exception e){
 				Game.Log ("Identity load failed. " + e);
 				// Any read or cast failure makes the constructor replace the profile with defaults

@@ -14,12 +14,12 @@ public class Rope : MonoBehaviour
 			animator.CrossFade ("Rope2Spin", 0.2f);
 			animator.CrossFade ("RopeSpin", 0.2f);
 		});
-		Events.Listen<int> ("onRoundEnd", new System.Action<int> (delegate (int x) {
+		Events.Listen<int> ("onRoundEnd", delegate (int x) {
 			animator.CrossFade ("Rope2Idle", 0.2f);
 			animator.CrossFade ("RopeIdle", 0.2f);
 			paused = false;
 			animator.speed = 1.0f;
-		}));
+		});
 		Events.Listen ("onRoundPause", delegate () {
 			previousSpeed = animator.speed;
 			animator.speed = 0.0f;

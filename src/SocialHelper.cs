@@ -55,10 +55,10 @@ public class SocialHelper {
     {
         if (initialized) {
             var data = new List<Dictionary<string, object>>();
-            data.Add((Dictionary<string, object>)instance.achievements);
-            data.Add((Dictionary<string, object>)instance.achievementData);
-            data.Add((Dictionary<string, object>)instance.highscores);
-            data.Add((Dictionary<string, object>)instance.highscoreData);
+            data.Add(instance.achievements);
+            data.Add(instance.achievementData);
+            data.Add(instance.highscores);
+            data.Add(instance.highscoreData);
 
             var account = new Dictionary<string, object>();
             account.Add("googleID", instance.googleID);

@@ -120,7 +120,7 @@ public class UI : MonoBehaviour {
     {
         var element = Create(image, highlight, x, y, depth);
         element.SetTogglable(toggledImage, toggledHighlight);
-        return (UIElement)element;
+        return element;
     }
 
     /// <summary>
@@ -158,7 +158,7 @@ public class UI : MonoBehaviour {
 
         element.label = UILabel;
 
-        return (UIElement)element;
+        return element;
     }
 
     /// <summary>
@@ -259,7 +259,7 @@ public class UI : MonoBehaviour {
 
         UIElement.SetupScrollView(container, scrollCamera);
 
-        return (UIElement)UIElement;
+        return UIElement;
 
     }
 

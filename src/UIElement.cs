@@ -996,15 +996,11 @@ public class UIElement : MonoBehaviour {
 	}
 	
 	float WorldToScrollPoint(float world) {
-		float screen = guiCamera.WorldToScreenPoint(new Vector3(0,world,0)).y;
-		
-		return screen;
+		return guiCamera.WorldToScreenPoint(new Vector3(0,world,0)).y;
 	}
 	
 	float ScrollToWorldPoint(float scroll) {
-		float world = guiCamera.ScreenToWorldPoint(new Vector3(0,scroll,0)).y;
-		
-		return world;
+		return guiCamera.ScreenToWorldPoint(new Vector3(0,scroll,0)).y;
 	}
 	
 	void StartScrolling() {

@@ -67,11 +67,11 @@ public class Events {
 			for(var i = 0; i < events.Count; i++)  
 			{
 				//Retrieve only the object, discard the key
-				var temp = events[i].listener;  
+				var listener = events[i].listener;  
 				
 				// Listeners that take an argument are skipped when broadcasting without a value.
-				if(temp is System.Action){
-					((System.Action)(temp))();
+				if(listener is System.Action){
+					((System.Action)(listener))();
 				}
 			}
 		}
@@ -90,16 +90,16 @@ public class Events {
 			for(var i = 0; i < events.Count; i++)  
 			{
 				//Retrieve only the object, discard the key
-				var temp = events[i].listener;  
+				var listener = events[i].listener;  
 				
 				//Find out if we can parse this object to the correct type
-				if(temp is System.Action<T>){
+				if(listener is System.Action<T>){
 					//Broadcast the new event
-					((System.Action<T>)(temp))(value);
-				} else if(temp is System.Action){
-					((System.Action)(temp))();
+					((System.Action<T>)(listener))(value);
+				} else if(listener is System.Action){
+					((System.Action)(listener))();
 				} else {
-					UnityEngine.Debug.Log("Warning: Listener doesn't match broadcast type: " + typeof(T) + " was type: " + temp.GetType());
+					UnityEngine.Debug.Log("Warning: Listener doesn't match broadcast type: " + typeof(T) + " was type: " + listener.GetType());
 				}
 			}
 		}

@@ -74,35 +74,35 @@ public class GameUI : MonoBehaviour {
 		// With n slots, n-1 buttons sit at x = 1/n, 2/n, and so on. With ads that is 0.2 to 0.8 at
 		// scale 0.4; without ads it is 0.25 to 0.75 at scale 0.5.
 		float numButtons = Game.DidBuyNoAds() ? 4 : 5;
-		float bInc = 1 / numButtons;
-		float xInc = 1 / numButtons;
+		float buttonX = 1 / numButtons;
+		float buttonSpacing = 1 / numButtons;
 		float buttonScale = 2 / numButtons;
 
-		moreGamesButton = UI.Create("more-games-button.png", "more-games-button-depressed.png", bInc, 0.9f, 0f);
+		moreGamesButton = UI.Create("more-games-button.png", "more-games-button-depressed.png", buttonX, 0.9f, 0f);
 		moreGamesButton.scale = buttonScale;
 		moreGamesButton.onTouchUpInside += ShowMoreGames;
 
-		bInc += xInc;
+		buttonX += buttonSpacing;
 
-		leaderboardButton = UI.Create("leaderboard-button.png", "leaderboard-button-depressed.png", bInc, 0.9f, 0f);
+		leaderboardButton = UI.Create("leaderboard-button.png", "leaderboard-button-depressed.png", buttonX, 0.9f, 0f);
 		leaderboardButton.scale = buttonScale;
 		leaderboardButton.onTouchUpInside += (self) => {
 			SocialHelper.ShowLeaderboardUI(AchievementEarner.GetLeaderboardId("jumps"));
 		};
 
-		bInc += xInc;
+		buttonX += buttonSpacing;
 
-		soundButton = UI.CreateToggle("sound-button-on.png", "sound-button-on-depressed.png", "sound-button-off.png", bInc, 0.9f, 0f, "sound-button-off-depressed.png");
+		soundButton = UI.CreateToggle("sound-button-on.png", "sound-button-on-depressed.png", "sound-button-off.png", buttonX, 0.9f, 0f, "sound-button-off-depressed.png");
 		soundButton.scale = buttonScale;
 		soundButton.onTouchUpInside += (self) => {
 			Game.SetSFXSetting(!self.GetToggleState());
 		};
 		// A toggle state of true means sound is off, hence the negation here and in the handler.
 		soundButton.SetToggleState(!Game.GetSFXSetting());
-		bInc += xInc;
+		buttonX += buttonSpacing;
 
 		if (!Game.DidBuyNoAds()) {
-			noAdsButton = UI.Create("no-ads-button.png", "no-ads-button-depressed.png", bInc, 0.9f, 0f);
+			noAdsButton = UI.Create("no-ads-button.png", "no-ads-button-depressed.png", buttonX, 0.9f, 0f);
 			noAdsButton.scale = buttonScale;
 			noAdsButton.onTouchUpInside += (self) => {
 				Game.AttemptToBuyNoAds();
@@ -151,7 +151,7 @@ public class GameUI : MonoBehaviour {
 		AchievementEarner.EarnAllAchievementsOfType("share");
 	}
 
-	void ShowButtons(int u) {
+	void ShowButtons(int score) {
 		Game.canStart = false;
 
 		// A fresh game-over container is built at every round end, starting off-screen at y -1.

@@ -36,8 +36,8 @@ public class UI : MonoBehaviour {
 
         transform.position = Vector3.zero;
 
-        var camera = (UnityEngine.GameObject.Instantiate(cameraPrefab, Vector3.zero, Quaternion.identity)) as GameObject;
-        UICamera = camera.GetComponent<UnityEngine.Camera>();
+        var cameraObject = (UnityEngine.GameObject.Instantiate(cameraPrefab, Vector3.zero, Quaternion.identity)) as GameObject;
+        UICamera = cameraObject.GetComponent<UnityEngine.Camera>();
         UICamera.transform.parent = transform;
         UICamera.transform.localPosition = Vector3.zero;
 
@@ -75,19 +75,19 @@ public class UI : MonoBehaviour {
     {
         var element = UnityEngine.GameObject.Instantiate(instance.elementPrefab, Vector3.up, Quaternion.identity) as GameObject;
         element.transform.parent = instance.transform;
-        var UIElement = element.GetComponent<UIElement>();
+        var uiElement = element.GetComponent<UIElement>();
 
-        UIElement.SetImages(image, highlight);
+        uiElement.SetImages(image, highlight);
 
-        UIElement.SetDepth(depth);
+        uiElement.SetDepth(depth);
 
-        UIElement.scale = 1f;
+        uiElement.scale = 1f;
 
-        UIElement.SetPosition(x, y);
+        uiElement.SetPosition(x, y);
 
-        UIElement.SetColor(new Color32(255, 255, 255, 255), 255);
+        uiElement.SetColor(new Color32(255, 255, 255, 255), 255);
 
-        return UIElement;
+        return uiElement;
 
     }
 
@@ -99,21 +99,21 @@ public class UI : MonoBehaviour {
     {
         var element = UnityEngine.GameObject.Instantiate(instance.nineSlicePrefab, Vector3.up, Quaternion.identity) as GameObject;
         element.transform.parent = instance.transform;
-        var UIElement = element.GetComponent<UIElement>();
+        var uiElement = element.GetComponent<UIElement>();
 
-        UIElement.Set9SliceSize(width, height);
+        uiElement.Set9SliceSize(width, height);
 
-        UIElement.SetImages(image, highlight);
+        uiElement.SetImages(image, highlight);
 
-        UIElement.SetDepth(depth);
+        uiElement.SetDepth(depth);
 
-        UIElement.scale = 1f;
+        uiElement.scale = 1f;
 
-        UIElement.SetPosition(x, y);
+        uiElement.SetPosition(x, y);
 
-        UIElement.SetColor(new Color32(255, 255, 255, 255), 255);
+        uiElement.SetColor(new Color32(255, 255, 255, 255), 255);
 
-        return UIElement;
+        return uiElement;
     }
 
     public static UIElement CreateToggle(string image, string highlight, string toggledImage, float x, float y, float depth, string toggledHighlight = "")
@@ -132,16 +132,16 @@ public class UI : MonoBehaviour {
 
         var element = (GameObject.Instantiate(instance.textElementPrefab, Vector3.zero, Quaternion.identity)) as GameObject;
         element.transform.parent = instance.transform;
-        var UIElement = element.GetComponent<UIElement>();
+        var uiElement = element.GetComponent<UIElement>();
 
-        UIElement.SetDepth(depth);
-        UIElement.SetPosition(x, y);
-        UIElement.scale = 1;
-        UIElement.SetText(text);
+        uiElement.SetDepth(depth);
+        uiElement.SetPosition(x, y);
+        uiElement.scale = 1;
+        uiElement.SetText(text);
 
-        UIElement.SetColor(new Color32(255, 255, 255, 0), 255);
+        uiElement.SetColor(new Color32(255, 255, 255, 0), 255);
 
-        return UIElement;
+        return uiElement;
     }
 
     /// <summary>
@@ -151,12 +151,12 @@ public class UI : MonoBehaviour {
     public static UIElement CreateButton(string label, string image, string highlight, float x, float y, float depth)
     {
         UIElement element = Create(image, highlight, x, y, depth);
-        var UILabel = CreateText(label, 0, 0, -1);
-        UILabel.SetParent(element);
-        UILabel.SetFixedPosition(0, 0);
-        UILabel.FitTextInside(element, 0, 0.5f);
+        var buttonLabel = CreateText(label, 0, 0, -1);
+        buttonLabel.SetParent(element);
+        buttonLabel.SetFixedPosition(0, 0);
+        buttonLabel.FitTextInside(element, 0, 0.5f);
 
-        element.label = UILabel;
+        element.label = buttonLabel;
 
         return element;
     }
@@ -169,14 +169,14 @@ public class UI : MonoBehaviour {
         var element = UnityEngine.GameObject.Instantiate(instance.elementPrefab, Vector3.up, Quaternion.identity) as GameObject;
         element.transform.parent = instance.transform;
         element.name = "container";
-        var UIElement = element.GetComponent<UIElement>();
+        var uiElement = element.GetComponent<UIElement>();
 
-        UIElement.SetImages("square.png", "square.png");
-        UIElement.SetDepth(depth);
-        UIElement.SetPosition(x, y);
-        UIElement.hidden = true;
-        UIElement.scale = 1;
-        return UIElement;
+        uiElement.SetImages("square.png", "square.png");
+        uiElement.SetDepth(depth);
+        uiElement.SetPosition(x, y);
+        uiElement.hidden = true;
+        uiElement.scale = 1;
+        return uiElement;
     }
 
     public static GameObject activeDimmer;
@@ -220,17 +220,17 @@ public class UI : MonoBehaviour {
         int UILAYER = 31;
         var element = UnityEngine.GameObject.Instantiate(instance.scrollViewPrefab, Vector3.up, Quaternion.identity) as GameObject;
         element.transform.parent = instance.transform;
-        var UIElement = element.GetComponent<UIElement>();
+        var uiElement = element.GetComponent<UIElement>();
 
-        UIElement.SetImages(parent.image, parent.image);
-        UIElement.SetParent(parent);
+        uiElement.SetImages(parent.image, parent.image);
+        uiElement.SetParent(parent);
 
-        UIElement.scale = 1;
-        UIElement.SetDepth(-0.1f);
-        UIElement.SetFixedPosition(0, 0);
+        uiElement.scale = 1;
+        uiElement.SetDepth(-0.1f);
+        uiElement.SetFixedPosition(0, 0);
 
-        var camera = (UnityEngine.GameObject.Instantiate(instance.cameraPrefab, Vector3.zero, Quaternion.identity)) as GameObject;
-        Camera scrollCamera = camera.GetComponent<UnityEngine.Camera>();
+        var cameraObject = (UnityEngine.GameObject.Instantiate(instance.cameraPrefab, Vector3.zero, Quaternion.identity)) as GameObject;
+        Camera scrollCamera = cameraObject.GetComponent<UnityEngine.Camera>();
         scrollCamera.backgroundColor = new Color32(0, 0, 0, 0);
         scrollCamera.clearFlags = CameraClearFlags.SolidColor;
         scrollCamera.cullingMask = 1 << UILAYER;
@@ -243,9 +243,9 @@ public class UI : MonoBehaviour {
 
         // The texture is twice the parent's size in each dimension. A 200x100 parent gives a
         // 400x200 texture with a 16-bit depth buffer.
-        RenderTexture map = new RenderTexture((int)parent.width * 2, (int)parent.height * 2, 16);
-        scrollCamera.targetTexture = map;
-        UIElement.gameObject.renderer.material.mainTexture = map;
+        RenderTexture texture = new RenderTexture((int)parent.width * 2, (int)parent.height * 2, 16);
+        scrollCamera.targetTexture = texture;
+        uiElement.gameObject.renderer.material.mainTexture = texture;
 
         // parenting the scroll view to the container
 
@@ -257,9 +257,9 @@ public class UI : MonoBehaviour {
         // camera.
         container.layer = UILAYER;
 
-        UIElement.SetupScrollView(container, scrollCamera);
+        uiElement.SetupScrollView(container, scrollCamera);
 
-        return UIElement;
+        return uiElement;
 
     }
 

@@ -293,7 +293,7 @@ public class SocialHelper {
         if (authenticated) {
             PlayGamesPlatform.Instance.IncrementAchievement(gpgsID, valueToAdd, (bool success) => {
                 if (success) {
-                    instance.achievements[achievementName] = 2;
+                    instance.achievements[achievementName] = (int)AchievementStatus.SuccessfullyReported;
                 }
             });
         }
@@ -318,8 +318,10 @@ public class SocialHelper {
                 }
 
                 local.earned = remote.IsUnlocked;
-                // An earn not yet confirmed (1) stays pending, so ReportPendingAchievements resends it.
-                instance.achievements[local.achievementName] = remote.IsUnlocked ? 2 : instance.achievements.Get<int>(local.achievementName, 0) == 1 ? 1 : 0;
+                // An earn not yet confirmed stays pending, so ReportPendingAchievements resends it.
+                instance.achievements[local.achievementName] = remote.IsUnlocked ? (int)AchievementStatus.SuccessfullyReported
+                    : instance.achievements.Get<int>(local.achievementName, (int)AchievementStatus.None) == (int)AchievementStatus.ObtainedUnreported
+                    ? (int)AchievementStatus.ObtainedUnreported : (int)AchievementStatus.None;
 
                 if (!remote.IsUnlocked) {
                     if (remote.IsIncremental) {
@@ -370,11 +372,11 @@ public class SocialHelper {
             // false.
             AchievementStatus status = (AchievementStatus)(int)(instance.achievements[name] ?? AchievementStatus.None);
             if (status == AchievementStatus.None) {
-                instance.achievements[name] = 1;
+                instance.achievements[name] = (int)AchievementStatus.ObtainedUnreported;
                 if (authenticated) {
                     Social.ReportProgress(name, 100d, (bool success) => {
                         if (success) {
-                            instance.achievements[name] = 2;
+                            instance.achievements[name] = (int)AchievementStatus.SuccessfullyReported;
                         }
                     });
                 }
@@ -386,17 +388,17 @@ public class SocialHelper {
     }
 
     /// <summary>
-    /// Resends every locally earned but unconfirmed achievement. A success moves it to state 2.
+    /// Resends every locally earned but unconfirmed achievement. A success marks it SuccessfullyReported.
     /// </summary>
     public static void ReportPendingAchievements()
     {
         if (initialized && authenticated) {
             foreach (KeyValuePair<string, object> entry in instance.achievements) {
-                if ((int)entry.Value == 1) {
+                if ((int)entry.Value == (int)AchievementStatus.ObtainedUnreported) {
                     string name = entry.Key;
                     Social.ReportProgress(name, 100d, (bool success) => {
                         if (success) {
-                            instance.achievements[name] = 2;
+                            instance.achievements[name] = (int)AchievementStatus.SuccessfullyReported;
                         }
                     });
                 }
@@ -413,7 +415,7 @@ public class SocialHelper {
         var earned = new List<string>();
         if (initialized && authenticated) {
             foreach (KeyValuePair<string, object> entry in instance.achievements) {
-                if ((int)entry.Value == 1 || (int)entry.Value == 2) {
+                if ((int)entry.Value == (int)AchievementStatus.ObtainedUnreported || (int)entry.Value == (int)AchievementStatus.SuccessfullyReported) {
                     earned.Add(entry.Key);
                 }
             }

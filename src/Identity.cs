@@ -254,7 +254,7 @@ public class Identity {
 				Dictionary<string, object> identityMsg = messageList [0];
 				
 				// "0" stands for no stored id and yields a new GUID.
-				string encodedGuid =TryLoad<string> (identityMsg, "u", "0");
+				string encodedGuid = TryLoad<string> (identityMsg, "u", "0");
 				if (!encodedGuid.Equals ("0")) {
 					// Eight characters are the older UTF-16 form, which still loads.
 					guid = new Guid (encodedGuid.Length == 8 ? Encoding.Unicode.GetBytes (encodedGuid) : Encoding.Latin1.GetBytes (encodedGuid));
